@@ -1,0 +1,604 @@
+namespace AmazonWorkMailBackupWizard
+{
+    using AdvancedWizardControl.EventArguments;
+    using AdvancedWizardControl.Wizard;
+    using Aspose.Email.Clients.Imap;
+    using Microsoft.Exchange.WebServices.Data;
+    using System;
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Diagnostics;
+    using System.Management.Automation;
+    using System.Management.Automation.Runspaces;
+    using System.Net.Security;
+    using System.Security;
+    using System.Security.Cryptography.X509Certificates;
+    using System.Text;
+    using System.Threading;
+    using System.Windows.Forms;
+
+    public partial class Form1 : Form
+    {
+        private void SelectEdition1(object sender, EventArgs e)
+        {
+            this.productName = this.rmh.GetString("strDemo");
+        }
+
+        private void SelectEdition2(object sender, EventArgs e)
+        {
+            this.productName = this.rmh.GetString("strPurchased");
+        }
+
+        private void SelectEdition3(object sender, EventArgs e)
+        {
+            this.productName = this.rmh.GetString("strActivated");
+        }
+
+        private List<string> ResolveMailboxAddresses(ExchangeService connection)
+        {
+            List<string> list = new List<string>();
+            try
+            {
+                PropertySet propertySet = new PropertySet(BasePropertySet.FirstClassProperties);
+                // "*" with DirectoryOnly lists every directory entry. Entries with no alias are
+                // skipped.
+                foreach (NameResolution resolution in connection.ResolveName("*", ResolveNameSearchLocation.DirectoryOnly, true, propertySet))
+                {
+                    if (resolution.Contact.Alias != null)
+                    {
+                        list.Add(resolution.Mailbox.Address);
+                    }
+                }
+            }
+            catch (Exception exception)
+            {
+                // On failure a partial or empty list is returned and the message is kept for the
+                // caller.
+                this.errormessage = exception.Message;
+            }
+            if (list.Count > 0)
+            {
+                list.Sort();
+            }
+            return list;
+        }
+
+        private List<string> QueryMailboxesOverPowerShell(bool wsadmin, string domain, string password, string username)
+        {
+            List<string> list = new List<string>();
+            // Cleared first, so a non-empty errormessage after the call belongs to this query.
+            this.errormessage = "";
+            try
+            {
+                set();
+                SecureString str = new SecureString();
+                // PSCredential needs a SecureString, so the plain password is copied one character
+                // at a time.
+                foreach (char ch in password)
+                {
+                    str.AppendChar(ch);
+                }
+                PSCredential credential = new PSCredential(username, str);
+                // With wsadmin the fixed endpoint is used and the domain argument is ignored.
+                // Otherwise the remote PowerShell endpoint is built from the domain.
+                WSManConnectionInfo connectionInfo = wsadmin ? new WSManConnectionInfo(new Uri("https://ews.mail.us-east-1.awsapps.com/"), "http://schemas.microsoft.com/powershell/Microsoft.Exchange", credential) : new WSManConnectionInfo(new Uri("https://" + domain + "/PowerShell/"), "http://schemas.microsoft.com/powershell/Microsoft.Exchange", credential);
+                // Basic authentication goes with the fixed endpoint, and Kerberos goes with the
+                // domain endpoint.
+                connectionInfo.AuthenticationMechanism = wsadmin ? AuthenticationMechanism.Basic : AuthenticationMechanism.Kerberos;
+                connectionInfo.SkipCACheck = false;
+                connectionInfo.SkipCNCheck = false;
+                connectionInfo.SkipRevocationCheck = false;
+                connectionInfo.MaximumConnectionRedirectionCount = 4;
+                Runspace rs = RunspaceFactory.CreateRunspace(connectionInfo);
+                rs.Open();
+                Command command = new Command("Get-Mailbox");
+                // Without "Unlimited", Get-Mailbox returns only its default maximum number of
+                // results.
+                command.Parameters.Add("ResultSize", "Unlimited");
+                Pipeline pipeline = rs.CreatePipeline();
+                pipeline.Commands.Add(command);
+                foreach (PSObject obj2 in pipeline.Invoke())
+                {
+                    // The address property depends on the endpoint: UserPrincipalName for wsadmin
+                    // and WindowsLiveID otherwise.
+                    if(wsadmin)
+                    {
+                        list.Add(obj2.Members["UserPrincipalName"].Value.ToString());
+                    }
+                    else
+                    { 
+                        list.Add(obj2.Members["WindowsLiveID"].Value.ToString());
+                    }
+                }
+                if (list.Count > 0)
+                {
+                    list.Sort();
+                }
+                pipeline.Runspace.Close();
+                pipeline.Runspace.Dispose();
+                pipeline.Stop();
+                pipeline.Dispose();
+            }
+            catch (Exception exception)
+            {
+                // On any failure the addresses collected so far are still returned, and the caller
+                // treats a short list as a single user.
+                this.errormessage = exception.Message;
+            }
+            return list;
+        }
+
+        private void OnConnectClick(object sender, EventArgs e)
+        {
+            if (string.IsNullOrEmpty(this.exchangeVersionBox.Text))
+            {
+                MessageBox.Show(this.rmh.GetString("strEnterDomainName"), this.product.pd_title);
+                this.exchangeVersionBox.Focus();
+            }
+            else if (string.IsNullOrEmpty(this.usernameTextBox.Text))
+            {
+                MessageBox.Show(this.rmh.GetString("strEnterAdmin"), this.product.pd_title);
+                this.usernameTextBox.Focus();
+            }
+            else if (string.IsNullOrEmpty(this.passwordTextBox.Text))
+            {
+                MessageBox.Show(this.rmh.GetString("strEnterPassword"), this.product.pd_title);
+                this.passwordTextBox.Focus();
+            }
+            else
+            {
+                base.Cursor = Cursors.WaitCursor;
+                this.mcroDCa3xR.Text = this.rmh.GetString("strTestingConnection");
+                this.ConnectAndWait(this.usernameTextBox.Text, this.passwordTextBox.Text, this.exchangeVersionBox.Text);
+                base.Cursor = Cursors.Default;
+                // connecting_thread is true only after a successful folder lookup in connect_ews.
+                if (this.connecting_thread)
+                {
+                    // The PowerShell query decides the user type. Zero or one address means a
+                    // single-user sign-in, and more than one means an administrator who can see
+                    // other mailboxes.
+                    this.MailBoxList = this.QueryMailboxesOverPowerShell(true, "", this.passwordTextBox.Text, this.usernameTextBox.Text);
+                    if (this.MailBoxList.Count <= 1)
+                    {
+                        this.usertype = "user";
+                        // If the query failed or returned nothing, the signed-in name becomes the
+                        // only mailbox, so the folder tree always has at least one root.
+                        if (this.MailBoxList.Count == 0)
+                        {
+                            this.MailBoxList.Add(this.usernameTextBox.Text);
+                        }
+                    }
+                    else
+                    {
+                        this.usertype = "admin";
+                    }
+                    this.mcroDCa3xR.Text = this.rmh.GetString("strReadingMailBoxInformation");
+                    // Folder loading runs through a BackgroundWorker, but
+                    // LoadMailboxesInBackground marshals its work back onto the UI thread because
+                    // it creates TreeView nodes.
+                    BackgroundWorker worker = new BackgroundWorker();
+                    worker.DoWork += new DoWorkEventHandler(this.LoadMailboxesInBackground);
+                    worker.RunWorkerAsync();
+                }
+                else
+                {
+                    this.mcroDCa3xR.Text = @"";
+                    MessageBox.Show(this.rmh.GetString("strEWSConnectionError") + this.errormessage + this.rmh.GetString("strPleaseCheckInformation"), this.product.pd_title);
+                }
+            }
+        }
+
+        private void LoadMailboxesInBackground(object sender, DoWorkEventArgs e)
+        {
+            // Both branches run the same steps. The first branch invokes them on the control's
+            // thread when called from the worker.
+            if (this.nextButton.InvokeRequired)
+            {
+                MethodInvoker method = null;
+                this.nextButton.Invoke(method = delegate
+                {
+                    this.mailboxesLoaded = true;
+                    this.wizard.ClickNext();
+                    foreach (string str2 in this.MailBoxList)
+                    {
+                        UserMailBox item = new UserMailBox
+                        {
+                            username = str2
+                        };
+                        // A fresh list for each mailbox. LoadFolderTree appends into this field,
+                        // so it must be replaced before each mailbox's recursion starts, or
+                        // folders from different mailboxes would mix.
+                        this.userMailBoxFolder = new List<UserMailBoxFolder>();
+                        TreeNode node = this.mailboxTree.Nodes.Add(str2, str2, 15, 15);
+                        item.RootNode = node;
+                        // The folder id names the mailbox address, so the lookup targets that
+                        // mailbox rather than the signed-in account's own mailbox.
+                        FolderId folderId = new FolderId(WellKnownFolderName.MsgFolderRoot, str2);
+                        this.LoadFolderTree(node, folderId);
+                        item.folderList = this.userMailBoxFolder;
+                        this.userMailBox.Add(item);
+                        node.ExpandAll();
+                        node.Checked = true;
+                        this.mailboxTree.SelectedNode = node;
+                    }
+                    this.statusLabel.Text = "";
+                    return;
+                }, new object[0]);
+            }
+            else
+            {
+                this.mailboxesLoaded = true;
+                this.wizard.ClickNext();
+                foreach (string str in this.MailBoxList)
+                {
+                    UserMailBox item = new UserMailBox
+                    {
+                        username = str
+                    };
+                    this.userMailBoxFolder = new List<UserMailBoxFolder>();
+                    TreeNode node = this.mailboxTree.Nodes.Add(str, str, 15, 15);
+                    item.RootNode = node;
+                    FolderId folderId = new FolderId(WellKnownFolderName.MsgFolderRoot, str);
+                    this.LoadFolderTree(node, folderId);
+                    item.folderList = this.userMailBoxFolder;
+                    this.userMailBox.Add(item);
+                    node.ExpandAll();
+                    node.Checked = true;
+                    this.mailboxTree.SelectedNode = node;
+                }
+                this.statusLabel.Text = "";
+            }
+        }
+
+        private void LoadFolderTree(TreeNode tn, FolderId folder_Id)
+        {
+            try
+            {
+                this.mailboxTree.ExpandAll();
+                this.mailboxTree.Refresh();
+                // A page size of int.MaxValue asks for all child folders in one call. Only direct
+                // children are returned, so the method recurses for deeper levels.
+                FindFoldersResults results = this.exchangeService.FindFolders(folder_Id, new FolderView(0x7fffffff));
+                foreach (Microsoft.Exchange.WebServices.Data.Folder folder in results)
+                    try
+                    {
+                        int totalCount = folder.TotalCount;
+                        UserMailBoxFolder item = new UserMailBoxFolder
+                        {
+                            folder = folder
+                        };
+                        string text = "";
+                        // Empty folders show only their name. Others get the count appended in a
+                        // span, for example "Inbox <span class="citems">( 12 )</span>".
+                        if (totalCount != 0)
+                        {
+                            text = string.Concat(new object[] { folder.DisplayName, " <span class=\"citems\">( ", totalCount, " )</span>" });
+                        }
+                        else
+                        {
+                            text = folder.DisplayName;
+                        }
+                        int num2 = this.geticontype(text, folder.FolderClass);
+                        TreeNode node = tn.Nodes.Add(text, text, num2, num2);
+                        item.FolderNode = node;
+                        item.ItemsCount = totalCount;
+                        this.userMailBoxFolder.Add(item);
+                        this.statusLabel.Text = this.rmh.GetString("strLoadingMailboxFolders") + folder.DisplayName;
+                        // Depth-first recursion. Each child is added to the shared
+                        // userMailBoxFolder list before its own children, so the list is in tree
+                        // preorder.
+                        this.LoadFolderTree(node, folder.Id);
+                    }
+                    catch
+                    {
+                    }
+            }
+            catch (Exception exception)
+            {
+                // Only the last access failure is kept, because errormessage is overwritten on
+                // each failure.
+                this.errormessage = this.rmh.GetString("strMailBoxFolders") + folder_Id.FolderName.ToString() + this.rmh.GetString("strAcessDenied") + exception.Message;
+            }
+        }
+
+        private void ConnectAndWait(string username, string password, string domain)
+        {
+            this.username = username;
+            this.outputFolder = password;
+            this.loginName = domain;
+            this.connecting_thread = false;
+            this.errormessage = "";
+            // errormessage and connecting_thread are cleared before the worker starts, so a stale
+            // value from an earlier attempt cannot end the wait loop early.
+            Thread thread = new Thread(new ThreadStart(this.ConnectInBackground));
+            thread.Start();
+            // Polls instead of joining so the UI thread keeps pumping messages while the
+            // connection is tested. The loop ends when the worker sets connecting_thread or writes
+            // a non-empty errormessage. If the worker fails without writing either, the loop does
+            // not end.
+            while (!this.connecting_thread)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                Thread.Sleep(100);
+                if (!string.IsNullOrEmpty(this.errormessage) == true)
+                {
+                    break;
+                }
+            }
+        }
+
+        private void ConnectInBackground()
+        {
+            try
+            {
+                this.imapClient = null;
+                // The result of connect_ews is written to the flag the UI thread polls. An
+                // exception here leaves the flag false.
+                this.connecting_thread = connect_ews(this.username, this.outputFolder, this.loginName);
+            }
+            catch
+            {
+            }
+        }
+
+        private bool connect_ews(string username, string password, string domain)
+        {
+            this.connecting_thread = false;
+            try
+            {
+                MethodInvoker method = null;
+                MethodInvoker invoker2 = null;
+                if (this.connectButton.InvokeRequired)
+                {
+                    this.connectButton.Invoke(method = delegate
+                    {
+                        this.statusLabel.Text = this.rmh.GetString("strConnectingToAmazonWorkMail");
+                    });
+                }
+                else
+                {
+                    this.statusLabel.Text = this.rmh.GetString("strConnectingToAmazonWorkMail");
+                }
+                // Built on the worker thread and later reused by LoadFolderTree for every
+                // mailbox's folder lookups.
+                this.exchangeService = new ExchangeService(ExchangeVersion.Exchange2007_SP1);
+                this.exchangeService.UseDefaultCredentials = false;
+                this.exchangeService.Credentials = new WebCredentials(username, password);
+                this.exchangeService.Url = new Uri("https://" + domain + "/EWS/exchange.asmx");
+                Mailbox mailboxToImpersonate = new Mailbox(username);
+                try
+                {
+                    FolderView view = new FolderView(0x7fffffff);
+                    // The first folder lookup is the connection test. Only when it returns without
+                    // throwing is connecting_thread set and success reported.
+                    this.exchangeService.FindFolders(WellKnownFolderName.MsgFolderRoot, view);
+                    this.connecting_thread = true;
+                    if (this.connectButton.InvokeRequired)
+                    {
+                        this.connectButton.Invoke(invoker2 = delegate
+                        {
+                            this.statusLabel.Text = this.rmh.GetString("strConnectionSuccessful");
+                        });
+                    }
+                    else
+                    {
+                        this.statusLabel.Text = this.rmh.GetString("strConnectionSuccessful");
+                    }
+                }
+                catch (Exception exception)
+                {
+                    // Writing errormessage here is what lets the polling loop in ConnectAndWait
+                    // stop on a failed sign-in.
+                    this.errormessage = exception.Message;
+                    this.connecting_thread = false;
+                }
+            }
+            catch (Exception exception2)
+            {
+                MethodInvoker invoker2 = null;
+                if (this.connectButton.InvokeRequired)
+                {
+                    this.connectButton.Invoke(invoker2 = delegate
+                    {
+                        // Set inside the marshalled delegate, so the polling UI thread sees the
+                        // message the next time it pumps events.
+                        this.errormessage = exception2.Message;
+                        this.statusLabel.Text = this.rmh.GetString("mbmsg") + exception2.Message;
+                    });
+                }
+                else
+                {
+                    this.errormessage = exception2.Message;
+                    this.statusLabel.Text = this.rmh.GetString("mbmsg") + exception2.Message;
+                }
+                this.connecting_thread = false;
+            }
+            return this.connecting_thread;
+        }
+
+        private void OnCancelRequested(object sender, EventArgs e)
+        {
+            // Only sets the flag. Any running work has to check it to stop.
+            this.isCancelRequested = true;
+        }
+
+        private void OnToolStripItemClicked(object sender, ToolStripItemClickedEventArgs e)
+        {
+        }
+
+        private void OnActivateClick(object sender, EventArgs e)
+        {
+            ActivationForm form = new ActivationForm();
+            form.StartPosition = FormStartPosition.CenterParent;
+            form.ProductInfo = this.product;
+            form.License = this.license;
+            form.FormClosed += new FormClosedEventHandler(OnActivationFormClosed);
+            form.ShowDialog();
+        }
+
+        private void OnExitClick(object sender, EventArgs e)
+        {
+            Application.Exit();
+        }
+
+        private void OnAboutClick(object sender, EventArgs e)
+        {
+            AboutBox box = new AboutBox();
+            box.StartPosition = FormStartPosition.CenterParent;
+            box.pd = this.product;
+            box.lc = this.license;
+            box.FormClosed += new FormClosedEventHandler(OnAboutFormClosed);
+            box.ShowDialog();
+        }
+
+        private void OnWizardPageChanging2(object sender, WizardEventArgs e)
+        {
+            // Reaching the folder selection page resets the connection flags, so a later connect
+            // starts from a clean state.
+            if (this.wizard.WizardPages[e.CurrentPageIndex].Name == "npg_folder_selection")
+            {
+                this.cancelButton.Enabled = false;
+                this.optionsGroupBox.Enabled = true;
+                this.connecting_thread = false;
+                this.mailboxesLoaded = false;
+                e.AllowPageChange = true;
+            }
+        }
+
+        private void OnHelpClick(object sender, EventArgs e)
+        {
+            try
+            {
+                if (!(this.product == null) && !string.IsNullOrEmpty(this.product.pd_buyurl))
+                {
+                    Process.Start(this.product.pd_helpurl);
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        private void OnHelpLinkClick(object sender, EventArgs e)
+        {
+            try
+            {
+                if (!(this.product == null) && !string.IsNullOrEmpty(this.product.pd_buyurl))
+                {
+                    Process.Start(this.product.pd_helpurl);
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        private void OnLicenseCheckClick(object sender, EventArgs e)
+        {
+            // Null sender and arguments, so the handler it calls must not depend on them.
+            this.OnActivationLinkClick(null, null);
+        }
+
+        private void UpdateActivationStatus()
+        {
+            // software_activation decides whether the purchased or demo title and status are
+            // applied.
+            if (this.software_activation())
+            {
+                try
+                {
+                    this.activationStatus = this.rmh.GetString("strPurchased");
+                    this.Text = this.rmh.GetString("strAmazonWorkMailBackupActivated");
+                }
+                catch (Exception exception)
+                {
+                    MessageBox.Show(exception.Message);
+                }
+            }
+            else
+            {
+                try
+                {
+                    this.activationStatus = this.rmh.GetString("strDemo");
+                    this.Text = this.rmh.GetString("strAmazonWorkMailBackupDemo");
+                }
+                catch (Exception exception2)
+                {
+                    MessageBox.Show(exception2.Message);
+                }
+            }
+        }
+
+        private void ShowEvaluationDialog()
+        {
+            // The evaluation dialog appears only in demo mode. The check compares against the same
+            // resource string that UpdateActivationStatus assigns.
+            if (this.activationStatus == this.rmh.GetString("strDemo"))
+            {
+                EvaluationsDlg dlg = new EvaluationsDlg();
+                dlg.Owner = this;
+                dlg.pd = this.product;
+                dlg.StartPosition = FormStartPosition.CenterParent;
+                dlg.FormClosed += new FormClosedEventHandler(OnEvaluationsFormClosed);
+                dlg.ShowDialog();
+            }
+        }
+
+        private static void OnFormClosedIgnored(object sender, FormClosedEventArgs e)
+        {
+        }
+
+        private static void OnEvaluationsFormClosed(object sender, FormClosedEventArgs e)
+        {
+        }
+
+        private static void OnFormClosedNoAction(object sender, FormClosedEventArgs e)
+        {
+        }
+
+        private void ShowActivatedState()
+        {
+            this.cancelButton.Enabled = false;
+            this.nextButton.Enabled = false;
+            this.i9OofBUxck.Text = this.backupPath;
+            this.keyLabel.Text = this.productName.ToUpper();
+        }
+
+        private void OpenDownloadAndAdvance()
+        {
+            Process.Start(this.backupPath);
+            // The download location opens before the wizard moves on. Process.Start throws if
+            // backupPath is empty or cannot be opened.
+            this.wizard.ClickNext();
+            this.nextButton.Text = this.rmh.GetString("strNext");
+            this.progressLabel.Text = this.rmh.GetString("strActivate");
+            this.nextButton.Enabled = true;
+            this.cancelButton.Enabled = false;
+        }
+
+        private static bool AcceptAnyCertificate(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        {
+            return sslPolicyErrors == SslPolicyErrors.None;
+        }
+
+        private void BeginTreeUpdate()
+        {
+            this.mailboxTree.BeginUpdate();
+        }
+
+        private void EndTreeUpdate()
+        {
+            this.mailboxTree.EndUpdate();
+        }
+
+        private static void OnActivationFormClosed(object sender, FormClosedEventArgs e)
+        {
+        }
+
+        private static void OnAboutFormClosed(object sender, FormClosedEventArgs e)
+        {
+        }
+
+        private delegate void UpdateControlDelegate(Control target, string value);
+    }
+}
