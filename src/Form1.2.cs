@@ -301,6 +301,24 @@ namespace AmazonWorkMailBackupWizard
             }
         }
 
+        private int geticontype(string text, string folderClass)
+        {
+            // 15 is the mailbox root; mail folders take 0.
+            switch (folderClass)
+            {
+                case "IPF.Appointment":
+                    return 1;
+                case "IPF.Contact":
+                    return 2;
+                case "IPF.Task":
+                    return 3;
+                case "IPF.StickyNote":
+                    return 4;
+                default:
+                    return 0;
+            }
+        }
+
         private void ConnectAndWait(string username, string password, string domain)
         {
             this.username = username;
@@ -499,6 +517,11 @@ namespace AmazonWorkMailBackupWizard
             this.OnActivationLinkClick(null, null);
         }
 
+        private void OnActivationLinkClick(object sender, EventArgs e)
+        {
+            this.OnActivateClick(sender, e);
+        }
+
         private void UpdateActivationStatus()
         {
             // software_activation decides whether the purchased or demo title and status are
@@ -579,6 +602,11 @@ namespace AmazonWorkMailBackupWizard
         private static bool AcceptAnyCertificate(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
             return sslPolicyErrors == SslPolicyErrors.None;
+        }
+
+        private void set()
+        {
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = AcceptAnyCertificate;
         }
 
         private void BeginTreeUpdate()

@@ -22,12 +22,52 @@ using MRG.Controls.UI;
 using Microsoft.Exchange.WebServices.Data;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
+using System.Resources;
+using System.Configuration;
 using Runtime.Native;
 
 namespace AmazonWorkMailBackupWizard
 {
     public partial class Form1 : Form
     {
+        private string productName;
+        private string oSWoSbip2d;
+        private string activationStatus;
+        private string licenseKey;
+        private Lisense license;
+        private Product product;
+        private string productId;
+        private string IO6ogLWlup;
+        private string sourceServer;
+        private string backupLocation;
+        private string outputFolder;
+        private List<UserMailBoxFolder> userMailBoxFolder;
+        private List<UserMailBox> userMailBox;
+        private List<char> delimiterChars;
+        private string usertype;
+        private string username;
+        private string exchange_version;
+        private string domain_name;
+        private string foldername;
+        private string errormessage;
+        private List<string> MailBoxList;
+        private ImapClient imapClient;
+        private string imapServer;
+        private string loginName;
+        private string loginPassword;
+        private string backupFolderName;
+        private string exportPath;
+        private string mailboxFilterText;
+        private string backupTarget;
+        private string backupPath;
+        private ResourceManager rmh = new ResourceManager("AmazonWorkMailBackupWizard.Strings", typeof(Form1).Assembly);
+        private ExchangeService exchangeService;
+        private bool connectingFlag;
+        private bool mailboxesLoaded;
+        private bool isCancelRequested;
+        private UpdateControlDelegate baJurMSheg;
+        private System.Threading.Timer XR6uavi4d4;
+
         #region O365
 
         public bool connecting_thread
@@ -525,6 +565,57 @@ namespace AmazonWorkMailBackupWizard
             }
         }
 
+        private void OnBrowseClick(object sender, EventArgs e)
+        {
+            using (FolderBrowserDialog dialog = new FolderBrowserDialog())
+            {
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    locationTextBox.Text = dialog.SelectedPath;
+                }
+            }
+        }
+
+        private void RunBackup(object sender, DoWorkEventArgs e)
+        {
+            foreach (UserMailBox mailbox in userMailBox)
+            {
+                // The folder list is in tree preorder, so a folder's parent has its path already.
+                Dictionary<TreeNode, string> paths = new Dictionary<TreeNode, string>();
+                paths[mailbox.RootNode] = Path.Combine(backupPath, mailbox.username);
+                foreach (UserMailBoxFolder folder in mailbox.folderList)
+                {
+                    string path = Path.Combine(paths[folder.FolderNode.Parent], folder.folder.DisplayName);
+                    paths[folder.FolderNode] = path;
+                    if (isCancelRequested || !(folder.FolderNode.Checked || mailbox.RootNode.Checked))
+                    {
+                        continue;
+                    }
+                    Directory.CreateDirectory(path);
+                    ItemView view = new ItemView(100);
+                    FindItemsResults<Item> results;
+                    do
+                    {
+                        results = exchangeService.FindItems(folder.folder.Id, view);
+                        foreach (Item item in results.Items)
+                        {
+                            if (isCancelRequested)
+                            {
+                                break;
+                            }
+                            item.Load(new PropertySet(BasePropertySet.IdOnly, ItemSchema.MimeContent));
+                            view.Offset++;
+                            File.WriteAllBytes(Path.Combine(path, view.Offset + ".eml"), item.MimeContent.Content);
+                            baJurMSheg(progressLabel, mailbox.username + " / " + folder.folder.DisplayName + ": " + view.Offset + " / " + folder.ItemsCount);
+                        }
+                    }
+                    while (results.MoreAvailable && !isCancelRequested);
+                }
+            }
+            Invoke(new MethodInvoker(ShowActivatedState));
+            Invoke(new MethodInvoker(OpenDownloadAndAdvance));
+        }
+
         //--SUPPORT FUCTION-WIZARD
         public void UpdateControlCall(System.Windows.Forms.Control targetControl, string targetValue)
         {
@@ -569,6 +660,11 @@ namespace AmazonWorkMailBackupWizard
             LoadSettings();
             int index = exchangeVersionBox.FindString(NativeLoader.ResolveEncryptedString(6450));
             exchangeVersionBox.SelectedIndex = index;
+        }
+
+        private void LoadSettings()
+        {
+            exchangeVersionBox.Items.AddRange(ConfigurationManager.AppSettings["servers"].Split(';'));
         }
 
         private void StartActivationCheck()
