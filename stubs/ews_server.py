@@ -5,13 +5,13 @@ Usage: python3 ews_server.py STORE PORT PASSWORD
 STORE holds one folder per mailbox address; its subfolders are mail folders and each .eml
 file in them a message.  A user must be a mailbox of the store and give PASSWORD (Basic
 authentication), else 401.  Requests are GETs with ?op=folders|items|mime|names; see
-ExchangeWebServices.cs beside this file.  The certificate is localhost.pem/.key beside it,
-made and trusted by setup.sh.
+ExchangeWebServices.cs beside this file.  The certificate is the one setup.sh makes and
+trusts, in ~/.config/mail-backup-wizard.
 """
 import base64, http.server, os, ssl, sys, urllib.parse
 
 CLASSES = {"Calendar": "IPF.Appointment", "Contacts": "IPF.Contact", "Tasks": "IPF.Task", "Notes": "IPF.StickyNote"}
-HERE = os.path.dirname(os.path.abspath(__file__))
+CERTS = os.path.expanduser("~/.config/mail-backup-wizard")
 STORE, PORT, PASSWORD = sys.argv[1], int(sys.argv[2]), sys.argv[3]
 
 
@@ -58,6 +58,6 @@ class Handler(http.server.BaseHTTPRequestHandler):
 
 server = http.server.ThreadingHTTPServer(("localhost", PORT), Handler)
 context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
-context.load_cert_chain(os.path.join(HERE, "localhost.pem"), os.path.join(HERE, "localhost.key"))
+context.load_cert_chain(os.path.join(CERTS, "localhost.pem"), os.path.join(CERTS, "localhost.key"))
 server.socket = context.wrap_socket(server.socket, server_side=True)
 server.serve_forever()
