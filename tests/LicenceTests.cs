@@ -7,15 +7,21 @@ namespace AmazonWorkMailBackupWizard.Tests
 {
     public class LicenceTests
     {
-        [Fact]
-        public void EmptyRegistryStartsInDemoWithTheEvaluationDialog()
+        // The program starts with the evaluation dialog and the demo title.
+        private static void StartsInDemo()
         {
-            Registry.CurrentUser.DeleteSubKeyTree(NativeLoader.ResolveEncryptedString(72), false);
             using (Ui ui = new Ui())
             {
                 ui.Close(ui.Dialog("EvaluationsDlg"));
                 Assert.Equal(ui.Text("strAmazonWorkMailBackupDemo"), ui.Do(() => ui.Form.Text));
             }
+        }
+
+        [Fact]
+        public void EmptyRegistryStartsInDemoWithTheEvaluationDialog()
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(NativeLoader.ResolveEncryptedString(72), false);
+            StartsInDemo();
         }
 
         [Fact]
@@ -34,11 +40,7 @@ namespace AmazonWorkMailBackupWizard.Tests
             {
                 Assert.Equal("AAAA-BBBB-CCCC", key.GetValue(NativeLoader.ResolveEncryptedString(178)));
             }
-            using (Ui ui = new Ui())
-            {
-                ui.Close(ui.Dialog("EvaluationsDlg"));
-                Assert.Equal(ui.Text("strAmazonWorkMailBackupDemo"), ui.Do(() => ui.Form.Text));
-            }
+            StartsInDemo();
         }
 
         [Fact]
