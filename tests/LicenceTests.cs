@@ -10,9 +10,8 @@ namespace AmazonWorkMailBackupWizard.Tests
         // The program starts with the evaluation dialog and the demo title.
         private static void StartsInDemo()
         {
-            using (Ui ui = new Ui())
+            using (Ui ui = Ui.PastEvaluation())
             {
-                ui.Close(ui.Dialog("EvaluationsDlg"));
                 Assert.Equal(ui.Text("strAmazonWorkMailBackupDemo"), ui.Do(() => ui.Form.Text));
             }
         }
@@ -27,9 +26,8 @@ namespace AmazonWorkMailBackupWizard.Tests
         [Fact]
         public void ActivationStoresTheKeyAndTheNextStartChecksIt()
         {
-            using (Ui ui = new Ui())
+            using (Ui ui = Ui.PastEvaluation())
             {
-                ui.Close(ui.Dialog("EvaluationsDlg"));
                 ui.Click("activateMenuItem");
                 Form activation = ui.Dialog("ActivationForm");
                 ui.Do(() => ((TextBox)Ui.Get(activation, "keyTextBox")).Text = "AAAA-BBBB-CCCC");
@@ -46,9 +44,8 @@ namespace AmazonWorkMailBackupWizard.Tests
         [Fact]
         public void MenusOpenTheirDialogs()
         {
-            using (Ui ui = new Ui())
+            using (Ui ui = Ui.PastEvaluation())
             {
-                ui.Close(ui.Dialog("EvaluationsDlg"));
                 ui.Click("aboutMenuItem");
                 ui.Close(ui.Dialog("AboutBox"));
                 ui.Click("licenceMenuItem");

@@ -17,13 +17,6 @@ namespace AmazonWorkMailBackupWizard.Tests
             this.server = server;
         }
 
-        private Ui Start()
-        {
-            Ui ui = new Ui();
-            ui.Close(ui.Dialog("EvaluationsDlg"));
-            return ui;
-        }
-
         private void SignIn(Ui ui, string user, string password)
         {
             ui.Do(() => ui.Control<ComboBox>("exchangeVersionBox").Text = "localhost:" + server.Port);
@@ -39,7 +32,7 @@ namespace AmazonWorkMailBackupWizard.Tests
 
         private Ui Connected()
         {
-            Ui ui = Start();
+            Ui ui = Ui.PastEvaluation();
             SignIn(ui, User, "secret");
             Ui.WaitFor(() => Page(ui) == 1 && ui.Do(() => ui.Control<TreeView>("mailboxTree").Nodes.Count) == 1);
             return ui;
@@ -67,7 +60,7 @@ namespace AmazonWorkMailBackupWizard.Tests
         [Fact]
         public void SignInIsRefusedWithoutAUserNameOrWithAWrongPassword()
         {
-            using (Ui ui = Start())
+            using (Ui ui = Ui.PastEvaluation())
             {
                 SignIn(ui, "", "secret");
                 Assert.Equal(ui.Text("strEnterAdmin"), ui.Message());

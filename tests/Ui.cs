@@ -25,6 +25,14 @@ namespace AmazonWorkMailBackupWizard.Tests
             Form = WaitFor(() => Application.OpenForms.OfType<Form1>().FirstOrDefault());
         }
 
+        // Starts the program and closes the evaluation dialog its licence check opens.
+        public static Ui PastEvaluation()
+        {
+            Ui ui = new Ui();
+            ui.Close(ui.Dialog("EvaluationsDlg"));
+            return ui;
+        }
+
         public static T WaitFor<T>(Func<T> find)
         {
             for (Stopwatch watch = Stopwatch.StartNew(); watch.Elapsed < TimeSpan.FromSeconds(30); Thread.Sleep(100))
