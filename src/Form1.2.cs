@@ -66,6 +66,8 @@ namespace AmazonWorkMailBackupWizard
         private List<string> QueryMailboxesOverPowerShell(bool wsadmin, string domain, string password, string username)
         {
             List<string> list = new List<string>();
+            Runspace rs = null;
+            Pipeline pipeline = null;
             // Cleared first, so a non-empty errormessage after the call belongs to this query.
             this.errormessage = "";
             try
@@ -89,13 +91,13 @@ namespace AmazonWorkMailBackupWizard
                 connectionInfo.SkipCNCheck = false;
                 connectionInfo.SkipRevocationCheck = false;
                 connectionInfo.MaximumConnectionRedirectionCount = 4;
-                Runspace rs = RunspaceFactory.CreateRunspace(connectionInfo);
+                rs = RunspaceFactory.CreateRunspace(connectionInfo);
                 rs.Open();
                 Command command = new Command("Get-Mailbox");
                 // Without "Unlimited", Get-Mailbox returns only its default maximum number of
                 // results.
                 command.Parameters.Add("ResultSize", "Unlimited");
-                Pipeline pipeline = rs.CreatePipeline();
+                pipeline = rs.CreatePipeline();
                 pipeline.Commands.Add(command);
                 foreach (PSObject obj2 in pipeline.Invoke())
                 {
@@ -124,6 +126,18 @@ namespace AmazonWorkMailBackupWizard
                 // On any failure the addresses collected so far are still returned, and the caller
                 // treats a short list as a single user.
                 this.errormessage = exception.Message;
+            }
+            finally
+            {
+                // A failed query still ends the remote session.
+                if (pipeline != null)
+                {
+                    pipeline.Dispose();
+                }
+                if (rs != null)
+                {
+                    rs.Dispose();
+                }
             }
             return list;
         }
@@ -487,7 +501,7 @@ namespace AmazonWorkMailBackupWizard
         {
             try
             {
-                if (!(this.product == null) && !string.IsNullOrEmpty(this.product.pd_buyurl))
+                if (!(this.product == null) && !string.IsNullOrEmpty(this.product.pd_helpurl))
                 {
                     Process.Start(this.product.pd_helpurl);
                 }
@@ -501,7 +515,7 @@ namespace AmazonWorkMailBackupWizard
         {
             try
             {
-                if (!(this.product == null) && !string.IsNullOrEmpty(this.product.pd_buyurl))
+                if (!(this.product == null) && !string.IsNullOrEmpty(this.product.pd_helpurl))
                 {
                     Process.Start(this.product.pd_helpurl);
                 }

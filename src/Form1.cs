@@ -65,6 +65,7 @@ namespace AmazonWorkMailBackupWizard
         private bool connectingFlag;
         private bool mailboxesLoaded;
         private bool isCancelRequested;
+        private BackgroundWorker backupWorker;
         private UpdateControlDelegate baJurMSheg;
         private System.Threading.Timer XR6uavi4d4;
 
@@ -554,11 +555,13 @@ namespace AmazonWorkMailBackupWizard
                     e.AllowPageChange = true;
                 }
 
-                if (!string.IsNullOrEmpty(backupPath))
+                // A backup still running is not started a second time.
+                if (!string.IsNullOrEmpty(backupPath) && (backupWorker == null || !backupWorker.IsBusy))
                 {
                     System.ComponentModel.BackgroundWorker worker = new System.ComponentModel.BackgroundWorker();
                     worker.DoWork += new System.ComponentModel.DoWorkEventHandler(RunBackup);
                     worker.WorkerReportsProgress = true;
+                    backupWorker = worker;
                     worker.RunWorkerAsync();
                 }
 
@@ -731,12 +734,13 @@ namespace AmazonWorkMailBackupWizard
         #region CPU Progress
         public int getCPUCOunter()
         {
-            PerformanceCounter cpuCounter = new PerformanceCounter(NativeLoader.ResolveEncryptedString(9748), NativeLoader.ResolveEncryptedString(9770), NativeLoader.ResolveEncryptedString(9806));
+            using (PerformanceCounter cpuCounter = new PerformanceCounter(NativeLoader.ResolveEncryptedString(9748), NativeLoader.ResolveEncryptedString(9770), NativeLoader.ResolveEncryptedString(9806)))
+            {
+                cpuCounter.NextValue();
+                System.Threading.Thread.Sleep(1000);
 
-            cpuCounter.NextValue();
-            System.Threading.Thread.Sleep(1000);
-
-            return (int)cpuCounter.NextValue();
+                return (int)cpuCounter.NextValue();
+            }
         }
         #endregion
     }
