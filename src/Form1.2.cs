@@ -73,14 +73,14 @@ namespace AmazonWorkMailBackupWizard
             try
             {
                 set();
-                SecureString str = new SecureString();
+                SecureString securePassword = new SecureString();
                 // PSCredential needs a SecureString, so the plain password is copied one character
                 // at a time.
                 foreach (char ch in password)
                 {
-                    str.AppendChar(ch);
+                    securePassword.AppendChar(ch);
                 }
-                PSCredential credential = new PSCredential(username, str);
+                PSCredential credential = new PSCredential(username, securePassword);
                 // With wsadmin the fixed endpoint is used and the domain argument is ignored.
                 // Otherwise the remote PowerShell endpoint is built from the domain.
                 WSManConnectionInfo connectionInfo = wsadmin ? new WSManConnectionInfo(new Uri("https://ews.mail.us-east-1.awsapps.com/"), "http://schemas.microsoft.com/powershell/Microsoft.Exchange", credential) : new WSManConnectionInfo(new Uri("https://" + domain + "/PowerShell/"), "http://schemas.microsoft.com/powershell/Microsoft.Exchange", credential);
@@ -99,17 +99,17 @@ namespace AmazonWorkMailBackupWizard
                 command.Parameters.Add("ResultSize", "Unlimited");
                 pipeline = rs.CreatePipeline();
                 pipeline.Commands.Add(command);
-                foreach (PSObject obj2 in pipeline.Invoke())
+                foreach (PSObject mailbox in pipeline.Invoke())
                 {
                     // The address property depends on the endpoint: UserPrincipalName for wsadmin
                     // and WindowsLiveID otherwise.
                     if(wsadmin)
                     {
-                        list.Add(obj2.Members["UserPrincipalName"].Value.ToString());
+                        list.Add(mailbox.Members["UserPrincipalName"].Value.ToString());
                     }
                     else
                     { 
-                        list.Add(obj2.Members["WindowsLiveID"].Value.ToString());
+                        list.Add(mailbox.Members["WindowsLiveID"].Value.ToString());
                     }
                 }
                 if (list.Count > 0)
@@ -162,7 +162,7 @@ namespace AmazonWorkMailBackupWizard
             else
             {
                 base.Cursor = Cursors.WaitCursor;
-                this.mcroDCa3xR.Text = this.rmh.GetString("strTestingConnection");
+                this.connectionLabel.Text = this.rmh.GetString("strTestingConnection");
                 this.ConnectAndWait(this.usernameTextBox.Text, this.passwordTextBox.Text, this.exchangeVersionBox.Text);
                 base.Cursor = Cursors.Default;
                 // connecting_thread is true only after a successful folder lookup in connect_ews.
@@ -186,7 +186,7 @@ namespace AmazonWorkMailBackupWizard
                     {
                         this.usertype = "admin";
                     }
-                    this.mcroDCa3xR.Text = this.rmh.GetString("strReadingMailBoxInformation");
+                    this.connectionLabel.Text = this.rmh.GetString("strReadingMailBoxInformation");
                     // Folder loading runs through a BackgroundWorker, but
                     // LoadMailboxesInBackground marshals its work back onto the UI thread because
                     // it creates TreeView nodes.
@@ -196,7 +196,7 @@ namespace AmazonWorkMailBackupWizard
                 }
                 else
                 {
-                    this.mcroDCa3xR.Text = @"";
+                    this.connectionLabel.Text = @"";
                     MessageBox.Show(this.rmh.GetString("strEWSConnectionError") + this.errormessage + this.rmh.GetString("strPleaseCheckInformation"), this.product.pd_title);
                 }
             }
@@ -213,21 +213,21 @@ namespace AmazonWorkMailBackupWizard
                 {
                     this.mailboxesLoaded = true;
                     this.wizard.ClickNext();
-                    foreach (string str2 in this.MailBoxList)
+                    foreach (string address in this.MailBoxList)
                     {
                         UserMailBox item = new UserMailBox
                         {
-                            username = str2
+                            username = address
                         };
                         // A fresh list for each mailbox. LoadFolderTree appends into this field,
                         // so it must be replaced before each mailbox's recursion starts, or
                         // folders from different mailboxes would mix.
                         this.userMailBoxFolder = new List<UserMailBoxFolder>();
-                        TreeNode node = this.mailboxTree.Nodes.Add(str2, str2, 15, 15);
+                        TreeNode node = this.mailboxTree.Nodes.Add(address, address, 15, 15);
                         item.RootNode = node;
                         // The folder id names the mailbox address, so the lookup targets that
                         // mailbox rather than the signed-in account's own mailbox.
-                        FolderId folderId = new FolderId(WellKnownFolderName.MsgFolderRoot, str2);
+                        FolderId folderId = new FolderId(WellKnownFolderName.MsgFolderRoot, address);
                         this.LoadFolderTree(node, folderId);
                         item.folderList = this.userMailBoxFolder;
                         this.userMailBox.Add(item);
@@ -243,16 +243,16 @@ namespace AmazonWorkMailBackupWizard
             {
                 this.mailboxesLoaded = true;
                 this.wizard.ClickNext();
-                foreach (string str in this.MailBoxList)
+                foreach (string address in this.MailBoxList)
                 {
                     UserMailBox item = new UserMailBox
                     {
-                        username = str
+                        username = address
                     };
                     this.userMailBoxFolder = new List<UserMailBoxFolder>();
-                    TreeNode node = this.mailboxTree.Nodes.Add(str, str, 15, 15);
+                    TreeNode node = this.mailboxTree.Nodes.Add(address, address, 15, 15);
                     item.RootNode = node;
-                    FolderId folderId = new FolderId(WellKnownFolderName.MsgFolderRoot, str);
+                    FolderId folderId = new FolderId(WellKnownFolderName.MsgFolderRoot, address);
                     this.LoadFolderTree(node, folderId);
                     item.folderList = this.userMailBoxFolder;
                     this.userMailBox.Add(item);
@@ -292,8 +292,8 @@ namespace AmazonWorkMailBackupWizard
                         {
                             text = folder.DisplayName;
                         }
-                        int num2 = this.geticontype(text, folder.FolderClass);
-                        TreeNode node = tn.Nodes.Add(text, text, num2, num2);
+                        int iconIndex = this.geticontype(text, folder.FolderClass);
+                        TreeNode node = tn.Nodes.Add(text, text, iconIndex, iconIndex);
                         item.FolderNode = node;
                         item.ItemsCount = totalCount;
                         this.userMailBoxFolder.Add(item);
@@ -425,7 +425,7 @@ namespace AmazonWorkMailBackupWizard
                     this.connecting_thread = false;
                 }
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
                 MethodInvoker invoker2 = null;
                 if (this.connectButton.InvokeRequired)
@@ -434,14 +434,14 @@ namespace AmazonWorkMailBackupWizard
                     {
                         // Set inside the marshalled delegate, so the polling UI thread sees the
                         // message the next time it pumps events.
-                        this.errormessage = exception2.Message;
-                        this.statusLabel.Text = this.rmh.GetString("mbmsg") + exception2.Message;
+                        this.errormessage = exception.Message;
+                        this.statusLabel.Text = this.rmh.GetString("mbmsg") + exception.Message;
                     });
                 }
                 else
                 {
-                    this.errormessage = exception2.Message;
-                    this.statusLabel.Text = this.rmh.GetString("mbmsg") + exception2.Message;
+                    this.errormessage = exception.Message;
+                    this.statusLabel.Text = this.rmh.GetString("mbmsg") + exception.Message;
                 }
                 this.connecting_thread = false;
             }
@@ -597,7 +597,7 @@ namespace AmazonWorkMailBackupWizard
         {
             this.cancelButton.Enabled = false;
             this.nextButton.Enabled = false;
-            this.i9OofBUxck.Text = this.backupPath;
+            this.backupPathLabel.Text = this.backupPath;
             this.keyLabel.Text = this.productName.ToUpper();
         }
 

@@ -28,7 +28,7 @@ namespace AmazonWorkMailBackupWizard
             this.passwordLabel = new Label();
             this.passwordTextBox = new TextBox();
             this.connectButton = new Button();
-            this.mcroDCa3xR = new Label();
+            this.connectionLabel = new Label();
             this.folderPage = new AdvancedWizardPage();
             this.mailboxTree = new TreeView();
             this.optionsPage = new AdvancedWizardPage();
@@ -43,7 +43,7 @@ namespace AmazonWorkMailBackupWizard
             this.progressPage = new AdvancedWizardPage();
             this.progressLabel = new Label();
             this.finishPage = new AdvancedWizardPage();
-            this.i9OofBUxck = new Label();
+            this.backupPathLabel = new Label();
             this.keyLabel = new Label();
             this.statusLabel = new Label();
             this.cpuLabel = new Label();
@@ -95,9 +95,9 @@ namespace AmazonWorkMailBackupWizard
             this.connectButton.Size = new Size(100, 23);
             this.connectButton.Text = "Connect";
             this.connectButton.Click += new System.EventHandler(this.OnConnectClick);
-            this.mcroDCa3xR.Location = new Point(120, 145);
-            this.mcroDCa3xR.Size = new Size(400, 20);
-            this.connectPage.Controls.AddRange(new Control[] { this.serverLabel, this.exchangeVersionBox, this.userLabel, this.usernameTextBox, this.passwordLabel, this.passwordTextBox, this.connectButton, this.mcroDCa3xR });
+            this.connectionLabel.Location = new Point(120, 145);
+            this.connectionLabel.Size = new Size(400, 20);
+            this.connectPage.Controls.AddRange(new Control[] { this.serverLabel, this.exchangeVersionBox, this.userLabel, this.usernameTextBox, this.passwordLabel, this.passwordTextBox, this.connectButton, this.connectionLabel });
             //
             // folderPage
             //
@@ -145,11 +145,11 @@ namespace AmazonWorkMailBackupWizard
             this.progressLabel.Size = new Size(520, 20);
             this.progressPage.Controls.Add(this.progressLabel);
             this.finishPage.Name = "finishPage";
-            this.i9OofBUxck.Location = new Point(12, 20);
-            this.i9OofBUxck.Size = new Size(520, 20);
+            this.backupPathLabel.Location = new Point(12, 20);
+            this.backupPathLabel.Size = new Size(520, 20);
             this.keyLabel.Location = new Point(12, 50);
             this.keyLabel.Size = new Size(520, 20);
-            this.finishPage.Controls.AddRange(new Control[] { this.i9OofBUxck, this.keyLabel });
+            this.finishPage.Controls.AddRange(new Control[] { this.backupPathLabel, this.keyLabel });
             //
             // wizard
             //
@@ -212,7 +212,7 @@ namespace AmazonWorkMailBackupWizard
         private Label passwordLabel;
         private TextBox passwordTextBox;
         private Button connectButton;
-        private Label mcroDCa3xR;
+        private Label connectionLabel;
         private AdvancedWizardPage folderPage;
         private TreeView mailboxTree;
         private AdvancedWizardPage optionsPage;
@@ -227,7 +227,7 @@ namespace AmazonWorkMailBackupWizard
         private AdvancedWizardPage progressPage;
         private Label progressLabel;
         private AdvancedWizardPage finishPage;
-        private Label i9OofBUxck;
+        private Label backupPathLabel;
         private Label keyLabel;
         private Label statusLabel;
         private Label cpuLabel;

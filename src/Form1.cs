@@ -66,8 +66,8 @@ namespace AmazonWorkMailBackupWizard
         private bool mailboxesLoaded;
         private bool isCancelRequested;
         private BackgroundWorker backupWorker;
-        private UpdateControlDelegate baJurMSheg;
-        private System.Threading.Timer XR6uavi4d4;
+        private UpdateControlDelegate updateControl;
+        private System.Threading.Timer cpuTimer;
 
         #region O365
 
@@ -113,7 +113,7 @@ namespace AmazonWorkMailBackupWizard
 
             this.InitializeComponent();
 
-            baJurMSheg = new UpdateControlDelegate(UpdateControlCall);
+            updateControl = new UpdateControlDelegate(UpdateControlCall);
 
             StartCpuTimer();
 
@@ -138,7 +138,7 @@ namespace AmazonWorkMailBackupWizard
         {
             try
             {
-                XR6uavi4d4 = new System.Threading.Timer(OnCpuTimerTick, null, 0, 1000);
+                cpuTimer = new System.Threading.Timer(OnCpuTimerTick, null, 0, 1000);
             }
 
             catch (Exception)
@@ -148,9 +148,9 @@ namespace AmazonWorkMailBackupWizard
 
         private void OnCpuTimerTick(System.Object o)
         {
-            int CPC = getCPUCOunter();
-            baJurMSheg(this.cpuProgressBar, CPC.ToString());
-            baJurMSheg(this.cpuLabel, CPC.ToString() + NativeLoader.ResolveEncryptedString(9742));
+            int cpuUsage = getCPUCOunter();
+            updateControl(this.cpuProgressBar, cpuUsage.ToString());
+            updateControl(this.cpuLabel, cpuUsage.ToString() + NativeLoader.ResolveEncryptedString(9742));
         }
 
         //! FIRST VALIDA AND ACTIVATION OF PRODUCTS----------------------- 
@@ -609,7 +609,7 @@ namespace AmazonWorkMailBackupWizard
                             item.Load(new PropertySet(BasePropertySet.IdOnly, ItemSchema.MimeContent));
                             view.Offset++;
                             File.WriteAllBytes(Path.Combine(path, view.Offset + ".eml"), item.MimeContent.Content);
-                            baJurMSheg(progressLabel, mailbox.username + " / " + folder.folder.DisplayName + ": " + view.Offset + " / " + folder.ItemsCount);
+                            updateControl(progressLabel, mailbox.username + " / " + folder.folder.DisplayName + ": " + view.Offset + " / " + folder.ItemsCount);
                         }
                     }
                     while (results.MoreAvailable && !isCancelRequested);
@@ -626,7 +626,7 @@ namespace AmazonWorkMailBackupWizard
             {
                 try
                 {
-                    targetControl.Invoke(baJurMSheg, new object[] { targetControl, targetValue });
+                    targetControl.Invoke(updateControl, new object[] { targetControl, targetValue });
                 }
                 catch (Exception)
                 {

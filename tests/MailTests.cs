@@ -85,7 +85,7 @@ namespace AmazonWorkMailBackupWizard.Tests
             ui.Do(() => ui.Control<TextBox>("locationTextBox").Text = target);
             ui.Click("nextButton");
             Ui.WaitFor(() => ui.Do(() => ui.Control<Label>("keyLabel").Text) == "PURCHASED");
-            Assert.Equal(target, ui.Do(() => ui.Control<Label>("i9OofBUxck").Text));
+            Assert.Equal(target, ui.Do(() => ui.Control<Label>("backupPathLabel").Text));
             return target;
         }
 

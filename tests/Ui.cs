@@ -107,7 +107,7 @@ namespace AmazonWorkMailBackupWizard.Tests
             // a closed one.
             using (ManualResetEvent stopped = new ManualResetEvent(false))
             {
-                ((System.Threading.Timer)Get(Form, "XR6uavi4d4")).Dispose(stopped);
+                ((System.Threading.Timer)Get(Form, "cpuTimer")).Dispose(stopped);
                 stopped.WaitOne();
             }
             // File > Exit, which closes any dialog a failed test left open too.
