@@ -19,17 +19,17 @@ namespace AmazonWorkMailBackupWizard
 
     public partial class Form1 : Form
     {
-        private void SelectEdition1(object sender, EventArgs e)
+        private void SelectDemo(object sender, EventArgs e)
         {
             this.productName = this.rmh.GetString("strDemo");
         }
 
-        private void SelectEdition2(object sender, EventArgs e)
+        private void SelectPurchased(object sender, EventArgs e)
         {
             this.productName = this.rmh.GetString("strPurchased");
         }
 
-        private void SelectEdition3(object sender, EventArgs e)
+        private void SelectActivated(object sender, EventArgs e)
         {
             this.productName = this.rmh.GetString("strActivated");
         }
@@ -72,7 +72,7 @@ namespace AmazonWorkMailBackupWizard
             this.errormessage = "";
             try
             {
-                set();
+                SetCertificateValidation();
                 SecureString securePassword = new SecureString();
                 // PSCredential needs a SecureString, so the plain password is copied one character
                 // at a time.
@@ -144,10 +144,10 @@ namespace AmazonWorkMailBackupWizard
 
         private void OnConnectClick(object sender, EventArgs e)
         {
-            if (string.IsNullOrEmpty(this.exchangeVersionBox.Text))
+            if (string.IsNullOrEmpty(this.serverComboBox.Text))
             {
                 MessageBox.Show(this.rmh.GetString("strEnterDomainName"), this.product.pd_title);
-                this.exchangeVersionBox.Focus();
+                this.serverComboBox.Focus();
             }
             else if (string.IsNullOrEmpty(this.usernameTextBox.Text))
             {
@@ -163,7 +163,7 @@ namespace AmazonWorkMailBackupWizard
             {
                 base.Cursor = Cursors.WaitCursor;
                 this.connectionLabel.Text = this.rmh.GetString("strTestingConnection");
-                this.ConnectAndWait(this.usernameTextBox.Text, this.passwordTextBox.Text, this.exchangeVersionBox.Text);
+                this.ConnectAndWait(this.usernameTextBox.Text, this.passwordTextBox.Text, this.serverComboBox.Text);
                 base.Cursor = Cursors.Default;
                 // connecting_thread is true only after a successful folder lookup in connect_ews.
                 if (this.connecting_thread)
@@ -336,8 +336,8 @@ namespace AmazonWorkMailBackupWizard
         private void ConnectAndWait(string username, string password, string domain)
         {
             this.username = username;
-            this.outputFolder = password;
-            this.loginName = domain;
+            this.password = password;
+            this.domain = domain;
             this.connecting_thread = false;
             this.errormessage = "";
             // errormessage and connecting_thread are cleared before the worker starts, so a stale
@@ -366,7 +366,7 @@ namespace AmazonWorkMailBackupWizard
                 this.imapClient = null;
                 // The result of connect_ews is written to the flag the UI thread polls. An
                 // exception here leaves the flag false.
-                this.connecting_thread = connect_ews(this.username, this.outputFolder, this.loginName);
+                this.connecting_thread = connect_ews(this.username, this.password, this.domain);
             }
             catch
             {
@@ -483,7 +483,7 @@ namespace AmazonWorkMailBackupWizard
             box.ShowDialog();
         }
 
-        private void OnWizardPageChanging2(object sender, WizardEventArgs e)
+        private void OnFolderSelectionPageChanging(object sender, WizardEventArgs e)
         {
             // Reaching the folder selection page resets the connection flags, so a later connect
             // starts from a clean state.
@@ -613,14 +613,14 @@ namespace AmazonWorkMailBackupWizard
             this.cancelButton.Enabled = false;
         }
 
-        private static bool AcceptAnyCertificate(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        private static bool AcceptValidCertificate(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
             return sslPolicyErrors == SslPolicyErrors.None;
         }
 
-        private void set()
+        private void SetCertificateValidation()
         {
-            System.Net.ServicePointManager.ServerCertificateValidationCallback = AcceptAnyCertificate;
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = AcceptValidCertificate;
         }
 
         private void BeginTreeUpdate()

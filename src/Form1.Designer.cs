@@ -22,7 +22,7 @@ namespace AmazonWorkMailBackupWizard
             this.wizard = new AdvancedWizard();
             this.connectPage = new AdvancedWizardPage();
             this.serverLabel = new Label();
-            this.exchangeVersionBox = new ComboBox();
+            this.serverComboBox = new ComboBox();
             this.userLabel = new Label();
             this.usernameTextBox = new TextBox();
             this.passwordLabel = new Label();
@@ -33,9 +33,9 @@ namespace AmazonWorkMailBackupWizard
             this.mailboxTree = new TreeView();
             this.optionsPage = new AdvancedWizardPage();
             this.optionsGroupBox = new GroupBox();
-            this.editionRadioButton1 = new RadioButton();
-            this.editionRadioButton2 = new RadioButton();
-            this.editionRadioButton3 = new RadioButton();
+            this.demoRadioButton = new RadioButton();
+            this.purchasedRadioButton = new RadioButton();
+            this.activatedRadioButton = new RadioButton();
             this.locationPage = new AdvancedWizardPage();
             this.locationLabel = new Label();
             this.locationTextBox = new TextBox();
@@ -80,8 +80,8 @@ namespace AmazonWorkMailBackupWizard
             this.connectPage.Name = NativeLoader.ResolveEncryptedString(6284);
             this.serverLabel.Location = new Point(12, 20);
             this.serverLabel.Text = "Server";
-            this.exchangeVersionBox.Location = new Point(120, 17);
-            this.exchangeVersionBox.Size = new Size(300, 21);
+            this.serverComboBox.Location = new Point(120, 17);
+            this.serverComboBox.Size = new Size(300, 21);
             this.userLabel.Location = new Point(12, 50);
             this.userLabel.Text = "User name";
             this.usernameTextBox.Location = new Point(120, 47);
@@ -97,7 +97,7 @@ namespace AmazonWorkMailBackupWizard
             this.connectButton.Click += new System.EventHandler(this.OnConnectClick);
             this.connectionLabel.Location = new Point(120, 145);
             this.connectionLabel.Size = new Size(400, 20);
-            this.connectPage.Controls.AddRange(new Control[] { this.serverLabel, this.exchangeVersionBox, this.userLabel, this.usernameTextBox, this.passwordLabel, this.passwordTextBox, this.connectButton, this.connectionLabel });
+            this.connectPage.Controls.AddRange(new Control[] { this.serverLabel, this.serverComboBox, this.userLabel, this.usernameTextBox, this.passwordLabel, this.passwordTextBox, this.connectButton, this.connectionLabel });
             //
             // folderPage
             //
@@ -112,16 +112,16 @@ namespace AmazonWorkMailBackupWizard
             this.optionsGroupBox.Location = new Point(12, 12);
             this.optionsGroupBox.Size = new Size(300, 110);
             this.optionsGroupBox.Text = "Options";
-            this.editionRadioButton1.Location = new Point(12, 20);
-            this.editionRadioButton1.Text = "Demo";
-            this.editionRadioButton1.CheckedChanged += new System.EventHandler(this.SelectEdition1);
-            this.editionRadioButton2.Location = new Point(12, 45);
-            this.editionRadioButton2.Text = "Purchased";
-            this.editionRadioButton2.CheckedChanged += new System.EventHandler(this.SelectEdition2);
-            this.editionRadioButton3.Location = new Point(12, 70);
-            this.editionRadioButton3.Text = "Activated";
-            this.editionRadioButton3.CheckedChanged += new System.EventHandler(this.SelectEdition3);
-            this.optionsGroupBox.Controls.AddRange(new Control[] { this.editionRadioButton1, this.editionRadioButton2, this.editionRadioButton3 });
+            this.demoRadioButton.Location = new Point(12, 20);
+            this.demoRadioButton.Text = "Demo";
+            this.demoRadioButton.CheckedChanged += new System.EventHandler(this.SelectDemo);
+            this.purchasedRadioButton.Location = new Point(12, 45);
+            this.purchasedRadioButton.Text = "Purchased";
+            this.purchasedRadioButton.CheckedChanged += new System.EventHandler(this.SelectPurchased);
+            this.activatedRadioButton.Location = new Point(12, 70);
+            this.activatedRadioButton.Text = "Activated";
+            this.activatedRadioButton.CheckedChanged += new System.EventHandler(this.SelectActivated);
+            this.optionsGroupBox.Controls.AddRange(new Control[] { this.demoRadioButton, this.purchasedRadioButton, this.activatedRadioButton });
             this.optionsPage.Controls.Add(this.optionsGroupBox);
             //
             // locationPage
@@ -156,7 +156,7 @@ namespace AmazonWorkMailBackupWizard
             this.wizard.Location = new Point(0, 24);
             this.wizard.Size = new Size(560, 300);
             this.wizard.WizardPages.AddRange(new AdvancedWizardPage[] { this.connectPage, this.folderPage, this.optionsPage, this.locationPage, this.progressPage, this.finishPage });
-            this.wizard.PageChanging += new System.EventHandler<AdvancedWizardControl.EventArguments.WizardEventArgs>(this.OnWizardPageChanging2);
+            this.wizard.PageChanging += new System.EventHandler<AdvancedWizardControl.EventArguments.WizardEventArgs>(this.OnFolderSelectionPageChanging);
             this.wizard.PageChanging += new System.EventHandler<AdvancedWizardControl.EventArguments.WizardEventArgs>(this.OnWizardPageChanging);
             //
             // status, CPU meter, links and buttons
@@ -189,7 +189,7 @@ namespace AmazonWorkMailBackupWizard
             this.ClientSize = new Size(560, 420);
             this.Controls.AddRange(new Control[] { this.wizard, this.statusLabel, this.cpuLabel, this.cpuProgressBar, this.helpLink, this.activateLink, this.buyButton, this.cancelButton, this.nextButton, this.menuStrip });
             this.MainMenuStrip = this.menuStrip;
-            this.Load += new System.EventHandler(this.OnConnectCompleted);
+            this.Load += new System.EventHandler(this.OnFormLoad);
             this.Shown += new System.EventHandler(this.OnFormShown);
             this.HelpRequested += new HelpEventHandler(this.OpenHelpPage);
         }
@@ -206,7 +206,7 @@ namespace AmazonWorkMailBackupWizard
         private AdvancedWizard wizard;
         private AdvancedWizardPage connectPage;
         private Label serverLabel;
-        private ComboBox exchangeVersionBox;
+        private ComboBox serverComboBox;
         private Label userLabel;
         private TextBox usernameTextBox;
         private Label passwordLabel;
@@ -217,9 +217,9 @@ namespace AmazonWorkMailBackupWizard
         private TreeView mailboxTree;
         private AdvancedWizardPage optionsPage;
         private GroupBox optionsGroupBox;
-        private RadioButton editionRadioButton1;
-        private RadioButton editionRadioButton2;
-        private RadioButton editionRadioButton3;
+        private RadioButton demoRadioButton;
+        private RadioButton purchasedRadioButton;
+        private RadioButton activatedRadioButton;
         private AdvancedWizardPage locationPage;
         private Label locationLabel;
         private TextBox locationTextBox;

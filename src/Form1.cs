@@ -40,7 +40,7 @@ namespace AmazonWorkMailBackupWizard
         private string IO6ogLWlup;
         private string sourceServer;
         private string backupLocation;
-        private string outputFolder;
+        private string password;
         private List<UserMailBoxFolder> userMailBoxFolder;
         private List<UserMailBox> userMailBox;
         private List<char> delimiterChars;
@@ -53,7 +53,7 @@ namespace AmazonWorkMailBackupWizard
         private List<string> MailBoxList;
         private ImapClient imapClient;
         private string imapServer;
-        private string loginName;
+        private string domain;
         private string loginPassword;
         private string backupFolderName;
         private string exportPath;
@@ -91,7 +91,7 @@ namespace AmazonWorkMailBackupWizard
             IO6ogLWlup = NativeLoader.ResolveEncryptedString(72);
             sourceServer = "";
             backupLocation = "";
-            outputFolder = "";
+            password = "";
             userMailBoxFolder = new List<UserMailBoxFolder>();
             userMailBox = new List<UserMailBox>();
             delimiterChars = new List<char>();
@@ -104,7 +104,7 @@ namespace AmazonWorkMailBackupWizard
             MailBoxList = new List<string>();
             imapClient = new Aspose.Email.Clients.Imap.ImapClient();
             imapServer = NativeLoader.ResolveEncryptedString(9566);
-            loginName = "";
+            domain = "";
             loginPassword = NativeLoader.ResolveEncryptedString(9578);
             backupFolderName = NativeLoader.ResolveEncryptedString(9588);
             exportPath = "";
@@ -654,20 +654,20 @@ namespace AmazonWorkMailBackupWizard
             }
         }
 
-        private void OnConnectCompleted(object sender, EventArgs e)
+        private void OnFormLoad(object sender, EventArgs e)
         {
             StartActivationCheck();
             cancelButton.Enabled = false;
             nextButton.Enabled = true;
 
             LoadSettings();
-            int index = exchangeVersionBox.FindString(NativeLoader.ResolveEncryptedString(6450));
-            exchangeVersionBox.SelectedIndex = index;
+            int index = serverComboBox.FindString(NativeLoader.ResolveEncryptedString(6450));
+            serverComboBox.SelectedIndex = index;
         }
 
         private void LoadSettings()
         {
-            exchangeVersionBox.Items.AddRange(ConfigurationManager.AppSettings["servers"].Split(';'));
+            serverComboBox.Items.AddRange(ConfigurationManager.AppSettings["servers"].Split(';'));
         }
 
         private void StartActivationCheck()

@@ -19,7 +19,7 @@ namespace AmazonWorkMailBackupWizard.Tests
 
         private void SignIn(Ui ui, string user, string password)
         {
-            ui.Do(() => ui.Control<ComboBox>("exchangeVersionBox").Text = "localhost:" + server.Port);
+            ui.Do(() => ui.Control<ComboBox>("serverComboBox").Text = "localhost:" + server.Port);
             ui.Do(() => ui.Control<TextBox>("usernameTextBox").Text = user);
             ui.Do(() => ui.Control<TextBox>("passwordTextBox").Text = password);
             ui.Click("nextButton");
@@ -76,7 +76,7 @@ namespace AmazonWorkMailBackupWizard.Tests
             string target = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             ui.Click("nextButton");
             Ui.WaitFor(() => Page(ui) == 2);
-            ui.Do(() => ui.Control<RadioButton>("editionRadioButton2").Checked = true);
+            ui.Do(() => ui.Control<RadioButton>("purchasedRadioButton").Checked = true);
             if (cancel)
             {
                 ui.Click("cancelButton");
