@@ -196,7 +196,7 @@ namespace AmazonWorkMailBackupWizard
                 }
                 else
                 {
-                    this.connectionLabel.Text = @"";
+                    this.connectionLabel.Text = "";
                     MessageBox.Show(this.rmh.GetString("strEWSConnectionError") + this.errormessage + this.rmh.GetString("strPleaseCheckInformation"), this.product.pd_title);
                 }
             }
@@ -208,8 +208,7 @@ namespace AmazonWorkMailBackupWizard
             // thread when called from the worker.
             if (this.nextButton.InvokeRequired)
             {
-                MethodInvoker method = null;
-                this.nextButton.Invoke(method = delegate
+                this.nextButton.Invoke(new MethodInvoker(delegate
                 {
                     this.mailboxesLoaded = true;
                     this.wizard.ClickNext();
@@ -236,8 +235,7 @@ namespace AmazonWorkMailBackupWizard
                         this.mailboxTree.SelectedNode = node;
                     }
                     this.statusLabel.Text = "";
-                    return;
-                }, new object[0]);
+                }));
             }
             else
             {
@@ -272,7 +270,7 @@ namespace AmazonWorkMailBackupWizard
                 this.mailboxTree.Refresh();
                 // A page size of int.MaxValue asks for all child folders in one call. Only direct
                 // children are returned, so the method recurses for deeper levels.
-                FindFoldersResults results = this.exchangeService.FindFolders(folder_Id, new FolderView(0x7fffffff));
+                FindFoldersResults results = this.exchangeService.FindFolders(folder_Id, new FolderView(int.MaxValue));
                 foreach (Microsoft.Exchange.WebServices.Data.Folder folder in results)
                     try
                     {
@@ -286,7 +284,7 @@ namespace AmazonWorkMailBackupWizard
                         // span, for example "Inbox <span class="citems">( 12 )</span>".
                         if (totalCount != 0)
                         {
-                            text = string.Concat(new object[] { folder.DisplayName, " <span class=\"citems\">( ", totalCount, " )</span>" });
+                            text = folder.DisplayName + " <span class=\"citems\">( " + totalCount + " )</span>";
                         }
                         else
                         {
@@ -352,7 +350,7 @@ namespace AmazonWorkMailBackupWizard
             {
                 System.Windows.Forms.Application.DoEvents();
                 Thread.Sleep(100);
-                if (!string.IsNullOrEmpty(this.errormessage) == true)
+                if (!string.IsNullOrEmpty(this.errormessage))
                 {
                     break;
                 }
@@ -378,14 +376,12 @@ namespace AmazonWorkMailBackupWizard
             this.connecting_thread = false;
             try
             {
-                MethodInvoker method = null;
-                MethodInvoker invoker2 = null;
                 if (this.connectButton.InvokeRequired)
                 {
-                    this.connectButton.Invoke(method = delegate
+                    this.connectButton.Invoke(new MethodInvoker(delegate
                     {
                         this.statusLabel.Text = this.rmh.GetString("strConnectingToAmazonWorkMail");
-                    });
+                    }));
                 }
                 else
                 {
@@ -400,17 +396,17 @@ namespace AmazonWorkMailBackupWizard
                 Mailbox mailboxToImpersonate = new Mailbox(username);
                 try
                 {
-                    FolderView view = new FolderView(0x7fffffff);
+                    FolderView view = new FolderView(int.MaxValue);
                     // The first folder lookup is the connection test. Only when it returns without
                     // throwing is connecting_thread set and success reported.
                     this.exchangeService.FindFolders(WellKnownFolderName.MsgFolderRoot, view);
                     this.connecting_thread = true;
                     if (this.connectButton.InvokeRequired)
                     {
-                        this.connectButton.Invoke(invoker2 = delegate
+                        this.connectButton.Invoke(new MethodInvoker(delegate
                         {
                             this.statusLabel.Text = this.rmh.GetString("strConnectionSuccessful");
-                        });
+                        }));
                     }
                     else
                     {
@@ -427,16 +423,15 @@ namespace AmazonWorkMailBackupWizard
             }
             catch (Exception exception)
             {
-                MethodInvoker invoker2 = null;
                 if (this.connectButton.InvokeRequired)
                 {
-                    this.connectButton.Invoke(invoker2 = delegate
+                    this.connectButton.Invoke(new MethodInvoker(delegate
                     {
                         // Set inside the marshalled delegate, so the polling UI thread sees the
                         // message the next time it pumps events.
                         this.errormessage = exception.Message;
                         this.statusLabel.Text = this.rmh.GetString("mbmsg") + exception.Message;
-                    });
+                    }));
                 }
                 else
                 {
@@ -501,7 +496,7 @@ namespace AmazonWorkMailBackupWizard
         {
             try
             {
-                if (!(this.product == null) && !string.IsNullOrEmpty(this.product.pd_helpurl))
+                if (this.product != null && !string.IsNullOrEmpty(this.product.pd_helpurl))
                 {
                     Process.Start(this.product.pd_helpurl);
                 }
@@ -515,7 +510,7 @@ namespace AmazonWorkMailBackupWizard
         {
             try
             {
-                if (!(this.product == null) && !string.IsNullOrEmpty(this.product.pd_helpurl))
+                if (this.product != null && !string.IsNullOrEmpty(this.product.pd_helpurl))
                 {
                     Process.Start(this.product.pd_helpurl);
                 }

@@ -146,7 +146,7 @@ namespace AmazonWorkMailBackupWizard
             }
         }
 
-        private void OnCpuTimerTick(System.Object o)
+        private void OnCpuTimerTick(object o)
         {
             int cpuUsage = getCPUCOunter();
             updateControl(this.cpuProgressBar, cpuUsage.ToString());
@@ -475,7 +475,7 @@ namespace AmazonWorkMailBackupWizard
             {
                 TreeNode node = nodes[i];
                 // Checks if the node is checked and if so add 1 to count
-                if (node.Checked == true)
+                if (node.Checked)
                 {
                     count++;
                 }
@@ -490,9 +490,8 @@ namespace AmazonWorkMailBackupWizard
 
         private void OnWizardPageChanging(object sender, WizardEventArgs e)
         {
-            Control us = this.wizard.WizardPages[e.CurrentPageIndex] as Control;
-            string listPageName = us.Name;
-            if ((listPageName) == NativeLoader.ResolveEncryptedString(6284))
+            string listPageName = this.wizard.WizardPages[e.CurrentPageIndex].Name;
+            if (listPageName == NativeLoader.ResolveEncryptedString(6284))
             {
 
                 if (!connecting_thread)
@@ -521,7 +520,7 @@ namespace AmazonWorkMailBackupWizard
             }
 
 
-            if ((listPageName) == NativeLoader.ResolveEncryptedString(5576))
+            if (listPageName == NativeLoader.ResolveEncryptedString(5576))
             {
                 if (GetCheckedNodesCount(mailboxTree.Nodes) == 0)
                 {
@@ -537,13 +536,13 @@ namespace AmazonWorkMailBackupWizard
             }
 
 
-            if ((listPageName) == NativeLoader.ResolveEncryptedString(4352))
+            if (listPageName == NativeLoader.ResolveEncryptedString(4352))
             {
                 e.AllowPageChange = true;
                 return;
             }
 
-            if ((listPageName) == NativeLoader.ResolveEncryptedString(7656))
+            if (listPageName == NativeLoader.ResolveEncryptedString(7656))
             {
                 if (string.IsNullOrEmpty(backupPath))
                 {
@@ -639,15 +638,13 @@ namespace AmazonWorkMailBackupWizard
 
                 if (targetControl.GetType() == typeof(ProgressBar))
                 {
-                    ProgressBar targetControl_new = new ProgressBar();
-                    targetControl_new = (ProgressBar)targetControl;
-                    int number;
-                    number = Convert.ToInt32(targetValue);
+                    ProgressBar progressBar = (ProgressBar)targetControl;
+                    int number = Convert.ToInt32(targetValue);
 
-                    if (number >= targetControl_new.Minimum && number <= targetControl_new.Maximum)
+                    if (number >= progressBar.Minimum && number <= progressBar.Maximum)
                     {
 
-                        targetControl_new.Value = Convert.ToInt32(targetValue);
+                        progressBar.Value = number;
                     }
 
                 }
