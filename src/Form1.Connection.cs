@@ -508,16 +508,7 @@ namespace AmazonWorkMailBackupWizard
 
         private void OnHelpLinkClick(object sender, EventArgs e)
         {
-            try
-            {
-                if (this.product != null && !string.IsNullOrEmpty(this.product.pd_helpurl))
-                {
-                    Process.Start(this.product.pd_helpurl);
-                }
-            }
-            catch
-            {
-            }
+            this.OnHelpClick(sender, e);
         }
 
         private void OnLicenseCheckClick(object sender, EventArgs e)
