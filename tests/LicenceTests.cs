@@ -32,7 +32,7 @@ namespace AmazonWorkMailBackupWizard.Tests
                 Form activation = ui.Dialog("ActivationForm");
                 ui.Do(() => ((TextBox)Ui.Get(activation, "keyTextBox")).Text = "AAAA-BBBB-CCCC");
                 ui.Do(() => { ((Button)Ui.Get(activation, "activateButton")).PerformClick(); return true; });
-                Ui.WaitFor(() => !activation.Visible);
+                Ui.WaitFor(() => !activation.Modal);
             }
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(NativeLoader.ResolveEncryptedString(72)))
             {

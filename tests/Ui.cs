@@ -89,7 +89,9 @@ namespace AmazonWorkMailBackupWizard.Tests
         public void Close(Form dialog)
         {
             Do(() => { dialog.Close(); return true; });
-            WaitFor(() => !Application.OpenForms.Cast<Form>().Contains(dialog));
+            // Until its modal loop has ended: a click meanwhile would run in that loop, and
+            // File > Exit's quit message would end that loop in place of the program's.
+            WaitFor(() => !dialog.Modal);
         }
 
         // Reads and closes the message box the program shows.
@@ -112,7 +114,10 @@ namespace AmazonWorkMailBackupWizard.Tests
             }
             // File > Exit, which closes any dialog a failed test left open too.
             Click("exitMenuItem");
-            thread.Join(TimeSpan.FromSeconds(10));
+            if (!thread.Join(TimeSpan.FromSeconds(10)))
+            {
+                throw new TimeoutException("File > Exit did not end the program.");
+            }
         }
     }
 
